@@ -4,6 +4,34 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
+[System.Serializable]
+public class PhoneDayDef
+{
+    /// <summary>
+    /// When set, the day has no connection and this text replaces both calls.
+    /// </summary>
+    [TextArea] public string noConnectionMessage;
+    public PhoneCallDef momCall;
+    public PhoneCallDef randomCall;
+}
+
+[System.Serializable]
+public class PhoneCallDef
+{
+    public string callerName;
+    public PhoneTurnDef[] turns;
+}
+
+[System.Serializable]
+public class PhoneTurnDef
+{
+    /// <summary>
+    /// One line per reply the player gave on the previous turn; the first is the fallback.
+    /// </summary>
+    [TextArea] public string[] callerMessages;
+    public string[] playerReplies;
+}
+
 /// <summary>
 /// Drives the phone UI for the current day: a no-connection notice, the dial screen, or a scripted
 /// call of turns with reply buttons.
