@@ -171,7 +171,8 @@ public static class SampleScene
         phone.callerNameText = Text("CallerName", call, "");
         phone.messageLog = Text("PhoneLog", call, "");
         phone.replyButtons = new[] { Button("PhoneReply0", call, null), Button("PhoneReply1", call, null) };
-        phone.hangUpButton = Button("Положить трубку", call, phone.OnHangUp);
+        // Hang-up sits on the panel itself: a day past the list hides the call panel yet shows it.
+        phone.hangUpButton = Button("Положить трубку", panel, phone.OnHangUp);
         Wire(phoneObject, false, phone.Begin);
     }
 
@@ -262,7 +263,7 @@ public static class SampleScene
         return go;
     }
 
-    static GameObject Child(string name, Transform parent)
+    public static GameObject Child(string name, Transform parent)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);
@@ -274,7 +275,7 @@ public static class SampleScene
         return Child(name, parent).AddComponent<Image>().GetComponent<RectTransform>();
     }
 
-    static TMP_Text Text(string name, Transform parent, string text)
+    public static TMP_Text Text(string name, Transform parent, string text)
     {
         var label = Child(name, parent).AddComponent<TMP_Text>();
         label.text = text;
@@ -284,7 +285,7 @@ public static class SampleScene
     /// <summary>
     /// A button with its label; onClick goes to the handler, as the scene wires it.
     /// </summary>
-    static Button Button(string name, Transform parent, UnityAction onClick)
+    public static Button Button(string name, Transform parent, UnityAction onClick)
     {
         var button = Ui(name, parent).gameObject.AddComponent<Button>();
         Text("Label", button.transform, name);
