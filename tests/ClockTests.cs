@@ -118,6 +118,7 @@ public class ClockTests : SceneTest
         Assert.Equal("", SceneTransitionManager.TargetSpawnId);
         // The new scene loads at 03:00 and must not put the keeper to sleep a second time.
         Assert.Equal(WaterRise.FloodDay, Game.day);
-        Assert.True(EndingManager.Active);
+        // The finale acts on the new scene after its Start, so its hint stays shown.
+        Assert.True(EndingManager.Active && EndingManager.Instance.lightHint.activeSelf);
     }
 }
