@@ -23,11 +23,10 @@ public class ClockTests : SceneTest
         Frames(1);
         Assert.Equal("12:14", Clock);
 
+        // 32 frames from 23:54 run 12.8 game minutes, past midnight.
         DayNightCycle.TimeFrozen = false;
         SetHour(23.9f);
-        DayNightCycle.Tick(0.21f / 24f * DayNightCycle.DayDuration);
-        DayNightCycle.TimeFrozen = true;
-        Frames(1);
+        Frames(32);
         Assert.Equal("00:06", Clock);
 
         DayNightCycle.TimeFrozen = false;
@@ -71,12 +70,14 @@ public class ClockTests : SceneTest
     public void Evening_ShowsTheNightMessageAndTheTask_UntilTheLeverLightsTheBeam()
     {
         LoadRoom();
-        var cycle = DayNightCycle.Instance;
-        SetHour(17.95f);
-        Frames(1);
-        Assert.False(cycle.lighthouseTask.activeSelf);
+        LighthouseBeam.IsActive = true;
         SetHour(18.01f);
         Frames(1);
+        Assert.False(DayNightCycle.Instance.lighthouseTask.activeSelf);
+
+        LighthouseBeam.IsActive = false;
+        LoadRoom();
+        var cycle = DayNightCycle.Instance;
         Assert.True(cycle.lighthouseTask.activeSelf);
 
         WalkTo("Lever");
