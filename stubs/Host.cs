@@ -73,9 +73,9 @@ namespace UnityEngine
             }
             foreach (var mb in live)
             {
+                // A routine stopped, or whose object went, during this pass is done and not Ready.
                 foreach (var c in mb.routines.ToArray())
                 {
-                    if (mb.destroyed || !mb.gameObject.activeInHierarchy) break;
                     if (c.Ready()) c.Advance();
                     if (c.done) mb.routines.Remove(c);
                 }
