@@ -37,14 +37,15 @@ public class ConeMesh : MonoBehaviour
             // Wraps the last rim vertex to the first, closing the ring.
             int n = (i + 1) % sides;
 
+            // Clockwise seen from outside, so the sides face outward.
             tris[i * 3 + 0] = 0;
-            tris[i * 3 + 1] = i + 1;
-            tris[i * 3 + 2] = n + 1;
+            tris[i * 3 + 1] = n + 1;
+            tris[i * 3 + 2] = i + 1;
 
-            // The cap uses reversed winding so it faces away from the sides.
+            // The cap uses reversed winding so it faces away from the sides, downward.
             tris[sides * 3 + i * 3 + 0] = sides + 1;
-            tris[sides * 3 + i * 3 + 1] = n + 1;
-            tris[sides * 3 + i * 3 + 2] = i + 1;
+            tris[sides * 3 + i * 3 + 1] = i + 1;
+            tris[sides * 3 + i * 3 + 2] = n + 1;
         }
 
         m.vertices = vs;

@@ -64,6 +64,7 @@ public class RadarManager : MonoBehaviour
 
     bool scanning;
     bool shipFound;
+    int scanDay;
     bool noiseDotActive;
     ShipDef currentShip;
     Coroutine typewriterCoroutine;
@@ -106,6 +107,14 @@ public class RadarManager : MonoBehaviour
     public void Begin()
     {
         currentShip = ShipForDay(GameManager.Instance.day);
+        // A scan from an earlier day is cleared, so the new day's ship can be found.
+        if (shipFound && scanDay != GameManager.Instance.day)
+        {
+            shipFound = false;
+            searchButton.interactable = true;
+            shipBlip.SetActive(false);
+            captureButton.gameObject.SetActive(false);
+        }
         IsRadarOpen = true;
         radarPanel.SetActive(true);
         TryShowPreviousDayMessage();
@@ -113,7 +122,7 @@ public class RadarManager : MonoBehaviour
 
     void TryShowPreviousDayMessage()
     {
-        // Once a ship is found in this session the previous-day message is not shown again, since
+        // Once the day's ship is found the previous-day message is not shown again, since
         // the panel is busy with the new ship.
         if (shipFound) return;
         int today = GameManager.Instance != null ? GameManager.Instance.day : 1;
@@ -154,7 +163,7 @@ public class RadarManager : MonoBehaviour
 
     public void OnSearchButton()
     {
-        // A scan can run only once per session; shipFound is never reset here.
+        // A scan can run only once a day; Begin resets shipFound on a new day.
         if (scanning || shipFound) return;
         if (GameManager.Instance != null && !GameManager.Instance.SpendEnergy(scanEnergyCost)) return;
 
@@ -192,6 +201,7 @@ public class RadarManager : MonoBehaviour
 
         scanning = false;
         shipFound = true;
+        scanDay = GameManager.Instance != null ? GameManager.Instance.day : 1;
         shipBlip.SetActive(true);
 
         // With no ship defined for the day the blip still appears, but there is nothing to
@@ -289,7 +299,10 @@ public class RadarManager : MonoBehaviour
 
     void OnPlayerReply(int index)
     {
-        string full = messageLog.text + "\n\nВы: " + currentShip.playerReplies[index];
+        // The ship's message may still be typing: it is stopped and the log is built from its full
+        // text, so none of it is lost and the typewriter cannot overwrite the reply.
+        if (typewriterCoroutine != null) StopCoroutine(typewriterCoroutine);
+        string full = currentShip.shipMessage + "\n\nВы: " + currentShip.playerReplies[index];
         messageLog.text = full;
 
         foreach (var btn in replyButtons)

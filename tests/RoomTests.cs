@@ -192,7 +192,17 @@ public class RoomTests : SceneTest
         Assert.All(mesh.vertices.Skip(1), v => Assert.Equal(-cone.height, v.y));
         Assert.Equal(cone.radius, new Vector2(mesh.vertices[1].x, mesh.vertices[1].z).magnitude, 4);
         // The last side and the last cap triangle wrap round to the first rim vertex.
-        Assert.Equal(new[] { 0, sides, 1 }, mesh.triangles.Skip((sides - 1) * 3).Take(3));
-        Assert.Equal(new[] { sides + 1, 1, sides }, mesh.triangles.Skip(sides * 6 - 3));
+        Assert.Equal(new[] { 0, 1, sides }, mesh.triangles.Skip((sides - 1) * 3).Take(3));
+        Assert.Equal(new[] { sides + 1, sides, 1 }, mesh.triangles.Skip(sides * 6 - 3));
+        // Every face turns away from the inside, as a back-face culled material needs.
+        Vector3 inside = new Vector3(0f, -cone.height / 2f, 0f);
+        for (int t = 0; t < mesh.triangles.Length; t += 3)
+        {
+            Vector3 a = mesh.vertices[mesh.triangles[t]];
+            Vector3 u = mesh.vertices[mesh.triangles[t + 1]] - a, w = mesh.vertices[mesh.triangles[t + 2]] - a;
+            Vector3 normal = new Vector3(u.y * w.z - u.z * w.y, u.z * w.x - u.x * w.z, u.x * w.y - u.y * w.x);
+            Vector3 outward = a - inside;
+            Assert.True(normal.x * outward.x + normal.y * outward.y + normal.z * outward.z > 0f);
+        }
     }
 }

@@ -110,13 +110,14 @@ public class StationTests : SceneTest
         Assert.Equal(radar.ships[0].shipMessage, radar.newMessageText.text);
 
         SampleScene.Click("Захват");
-        Run(3f);
+        Frames(2);
         Assert.Equal("Чайка", radar.shipNameText.text);
-        Assert.Equal(radar.ships[0].shipMessage, radar.messageLog.text);
+        Assert.StartsWith(radar.messageLog.text, radar.ships[0].shipMessage);
         Assert.False(radar.plotCourseButton.gameObject.activeSelf);
+        // A reply before the ship's message is typed out keeps all of it.
         SampleScene.Click("RadarReply0");
-        Run(1.5f);
-        Assert.EndsWith("Вы: Держитесь, прокладываю курс.\n\nЧайка: Спасибо, маяк!", radar.messageLog.text);
+        Run(3f);
+        Assert.Equal(radar.ships[0].shipMessage + "\n\nВы: Держитесь, прокладываю курс.\n\nЧайка: Спасибо, маяк!", radar.messageLog.text);
         Assert.True(radar.plotCourseButton.gameObject.activeSelf);
     }
 
@@ -130,14 +131,20 @@ public class StationTests : SceneTest
         SampleScene.Click("Поиск");
         Assert.True(radar.searchButton.interactable);
         Assert.Equal(1, Game.energy);
+        Game.energy = Game.maxEnergy;
+        SampleScene.Click("Поиск");
+        Run(4.5f);
 
         radar.CompleteCourse();
         radar.CompleteCourse();
         Assert.Equal(radar.rescueKarma, Game.karma);
 
+        // The radar stays alive overnight; the new day's scan starts afresh.
         Game.Sleep();
         radar.OnClosePanelButton();
         radar.Begin();
+        Assert.True(radar.searchButton.interactable);
+        Assert.False(radar.shipBlip.activeSelf || radar.captureButton.gameObject.activeSelf);
         Assert.Equal(radar.ships[0].nextDayMessage, radar.newMessageText.text);
         Run(4.5f);
         Assert.False(radar.newMessagePanel.activeSelf);
