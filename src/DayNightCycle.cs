@@ -49,7 +49,7 @@ public class DayNightCycle : MonoBehaviour
     /// Night is after 21:00 or before 06:00; evening starts at 20:00.
     /// </summary>
     public static bool IsNight => CurrentTime > 21f / 24f || CurrentTime < 0.25f;
-    public static bool IsEvening => CurrentTime > 10f / 12f || CurrentTime < 0.25f;
+    public static bool IsEvening => CurrentTime > 20f / 24f || CurrentTime < 0.25f;
 
     bool eveningWarned;
     bool taskShown;
@@ -133,7 +133,7 @@ public class DayNightCycle : MonoBehaviour
 
     void CheckEveningWarning()
     {
-        float eveningTime = 0.8333333f;
+        float eveningTime = 20f / 24f;
 
         // 20:00 check; the 0.01 window, about 14 game minutes, skips the warning when a scene
         // loads later.
